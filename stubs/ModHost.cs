@@ -14,7 +14,6 @@ namespace StardewModdingAPI
     public class Manifest : IManifest
     {
         public string Name { get; set; }
-        public string Version { get; set; }
         public string UniqueID { get; set; }
         public string EntryDll { get; set; }
     }
@@ -33,7 +32,7 @@ namespace StardewModdingAPI
         public readonly List<string> Log = new List<string>();
 
         /// <summary>Reads the folder's manifest.json, creates the mod's entry class (its assembly deployed beside the host), sets its members and calls Entry.</summary>
-        public Mod Load(string folder)
+        public void Load(string folder)
         {
             var manifest = JsonConvert.DeserializeObject<Manifest>(File.ReadAllText(Path.Combine(folder, "manifest.json")));
             var type = Assembly.Load(Path.GetFileNameWithoutExtension(manifest.EntryDll)).GetTypes().Single(t => t.IsSubclassOf(typeof(Mod)));
@@ -44,7 +43,6 @@ namespace StardewModdingAPI
             mod.ModManifest = manifest;
             mod.Entry(helper);
             Mods.Add(mod);
-            return mod;
         }
 
         /// <summary>Invokes the chosen event of each mod, or of those whose unique IDs are given.</summary>
