@@ -59,6 +59,9 @@ namespace Tests
             Assert.True(billboard.forQuests);
             Assert.NotNull(billboard.quest);
             Assert.Equal(Game1.questOfTheDay, billboard.quest);
+            // A quest of the day already posted, and maybe accepted, stays on the board.
+            Game1.questOfTheDay = "Slay monsters (accepted)";
+            Assert.Equal("Slay monsters (accepted)", Assert.IsType<Billboard>(Pick(tv, "billboard")).quest);
             Assert.False(Assert.IsType<Billboard>(Pick(tv, "calendar")).forQuests);
             Assert.Equal("", Assert.IsType<SpecialOrdersBoard>(Pick(tv, "specialorders")).boardType);
             Assert.Equal("Qi", Assert.IsType<SpecialOrdersBoard>(Pick(tv, "specialordersqi")).boardType);

@@ -87,9 +87,10 @@ namespace BillboardTV
             if (answer == "billboard")
             {
                 Game1.activeClickableMenu = null;
-                // The quest of the day is refreshed before the board is built so the billboard
-                // shows a current quest.
-                Game1.RefreshQuestOfTheDay();
+                // The quest of the day is refreshed before the board is built only when none is
+                // posted, so a quest the player already accepted or finished is not replaced.
+                if (Game1.questOfTheDay == null)
+                    Game1.RefreshQuestOfTheDay();
                 Game1.activeClickableMenu = new Billboard(forQuests: true);
             }
 
