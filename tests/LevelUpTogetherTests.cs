@@ -1,3 +1,4 @@
+using Microsoft.Xna.Framework;
 using Newtonsoft.Json.Linq;
 using StardewModdingAPI;
 using StardewModdingAPI.Events;
@@ -35,14 +36,17 @@ namespace Tests
         {
             var (host, hand) = Start();
             host.experiencePoints[3] = 120;
+            host.experiencePoints[4] = 1300;
             hand.experiencePoints[0] = 150;
+            hand.experiencePoints[4] = 2150;
             hand.experiencePoints[5] = 500;
             EndDay();
 
-            Assert.Equal(new[] { 150, 0, 0, 120, 0, 0 }, host.experiencePoints);
+            Assert.Equal(new[] { 150, 0, 0, 120, 2150, 0 }, host.experiencePoints);
             Assert.Equal(1, host.FarmingLevel);
-            Assert.Empty(host.newLevels);
-            Assert.Equal("Skills synchronized: Farming", Assert.Single(Game1.hudMessages).message);
+            // Farming's level 1 notice is dropped; Combat's level 5 stays for its profession choice.
+            Assert.Equal(new[] { new Point(4, 5) }, host.newLevels);
+            Assert.Equal("Skills synchronized: Farming, Combat", Assert.Single(Game1.hudMessages).message);
             var message = Assert.Single(Host.Messages);
             Assert.Equal((LevelUp, "SkillSync"), (message.FromModID, message.Type));
         }

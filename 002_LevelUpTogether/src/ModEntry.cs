@@ -257,9 +257,10 @@ namespace LevelUpTogether
                     var xpToGain = skillData.ExperiencePoints - currentXP;
                     localPlayer.gainExperience(skillIndex, xpToGain);
                     
-                    // Remove level-up notification to prevent duplicate messages
+                    // Remove level-up notification to prevent duplicate messages, except at levels
+                    // 5 and 10, where the level-up menu offers the player a profession
                     var levelPoint = new Microsoft.Xna.Framework.Point(skillIndex, localPlayer.getEffectiveSkillLevel(skillIndex));
-                    if (localPlayer.newLevels != null && localPlayer.newLevels.Contains(levelPoint))
+                    if (levelPoint.Y != 5 && levelPoint.Y != 10 && localPlayer.newLevels != null && localPlayer.newLevels.Contains(levelPoint))
                     {
                         localPlayer.newLevels.Remove(levelPoint);
                     }
