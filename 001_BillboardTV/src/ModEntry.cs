@@ -44,11 +44,11 @@ namespace BillboardTV
                 choices.Add(new Response("Fortune", Game1.content.LoadString("Strings\\StringsFromCSFiles:TV.cs.13107")));
                 if (day == "Mon" || day == "Thu")
                     choices.Add(new Response("Livin'", Game1.content.LoadString("Strings\\StringsFromCSFiles:TV.cs.13111")));
-                if (day == "Sun" || (day == "Wed" && (int)Game1.stats.DaysPlayed > 7))
+                if (day == "Sun" || (day == "Wed" && Game1.stats.DaysPlayed > 7))
                     choices.Add(new Response("The", Game1.content.LoadString("Strings\\StringsFromCSFiles:TV.cs.13117")));
                 // Season name is lowercased before comparing, so only the fall season on day 26
                 // qualifies.
-                if (Game1.Date.Season.ToString().ToLower() == "fall" && Game1.Date.DayOfMonth == 26 && Game1.stats.Get("childrenTurnedToDoves") != 0U && !who.mailReceived.Contains("cursed_doll"))
+                if (Game1.Date.Season.ToString().ToLower() == "fall" && Game1.Date.DayOfMonth == 26 && Game1.stats.Get("childrenTurnedToDoves") != 0 && !who.mailReceived.Contains("cursed_doll"))
                     choices.Add(new Response("???", "???"));
                 if (Game1.player.mailReceived.Contains("pamNewChannel"))
                     choices.Add(new Response("Fishing", Game1.content.LoadString("Strings\\StringsFromCSFiles:TV_Fishing_Channel")));
@@ -72,7 +72,7 @@ namespace BillboardTV
                 choices.Add(new Response("(Leave)", Game1.content.LoadString("Strings\\StringsFromCSFiles:Letter.cs.2072")));
                 // Answers go to TV.selectChannel, so vanilla keys keep their normal behaviour and
                 // the custom keys are handled by the postfix on that method.
-                Game1.currentLocation.createQuestionDialogue(Game1.content.LoadString("Strings\\StringsFromCSFiles:TV.cs.13109"), choices.ToArray(), new GameLocation.afterQuestionBehavior(__instance.selectChannel), null);
+                Game1.currentLocation.createQuestionDialogue(Game1.content.LoadString("Strings\\StringsFromCSFiles:TV.cs.13109"), choices.ToArray(), __instance.selectChannel);
                 __result = true;
             }                
         }
