@@ -227,7 +227,7 @@ namespace LevelUpTogether
             return new PlayerSkillData
             {
                 PlayerId = player.UniqueMultiplayerID,
-                PlayerName = ((Character)player).Name,
+                PlayerName = player.Name,
                 Skills = skillData
             };
         }
